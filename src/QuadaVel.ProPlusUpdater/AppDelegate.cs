@@ -1,0 +1,37 @@
+using AppKit;
+using Foundation;
+using System;
+using QuadaVel.ProPlusUpdater.Class;
+using System.Threading;
+
+namespace QuadaVel.ProPlusUpdater
+{
+	[Register ("AppDelegate")]
+	public class AppDelegate : NSApplicationDelegate
+	{
+		public static MainWindowController mainWindowController;
+		Mutex mutex;
+		public AppDelegate ()
+		{
+		}
+
+		public override void DidFinishLaunching(NSNotification notification)
+		{
+
+		
+            mutex = new Mutex(true, "QuadaVel Pro Plus Update Warzid", out bool isOk);
+			if (!isOk)
+			{
+				Environment.Exit(0);
+			}
+			Console.WriteLine("DidFinishLaunching {0}",DateTime.Now);
+            Init();
+            mainWindowController = new MainWindowController();
+			mainWindowController.Window.Center();
+			mainWindowController.Window.MakeKeyAndOrderFront(this);
+
+        }
+		private void Init()
+		{}
+	}
+}

@@ -1,0 +1,16 @@
+using AppKit;
+using Foundation;
+
+namespace QuadaVel.ProPlusUpdater.Class
+{
+    public class RegistryManage
+    {
+        #region Constructors
+
+        public RegistryManage()
+        {
+        }
+
+        #endregion
+    }
+}
