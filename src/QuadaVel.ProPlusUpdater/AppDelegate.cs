@@ -32,6 +32,8 @@ namespace QuadaVel.ProPlusUpdater
 
         }
 		private void Init()
-		{}
+		{
+			InteractionAPIs.BaseUriString = "http://" + UserDefaults.Instance.DefaultIpAddr;
+		}
 	}
 }

@@ -334,7 +334,7 @@ namespace QuadaVel.ProPlusUpdater
 
             placeHolderBackButton.Activated += (sender, e) =>
             {
-                if (UpgradeStep == UpgradeStep.Registry && SubViewRegistry.SubpageType != RegistrySubpageType.SignInPage)
+                if (UpgradeStep == UpgradeStep.Registry && SubViewRegistry.SubpageType != RegistrySubpageType.MacCode)
                 {
                     SubViewRegistry.SubpageType--;
                 }

@@ -6,6 +6,10 @@ namespace QuadaVel.ProPlusUpdater.Model
     public enum UpgradeStep
     {
         /// <summary>
+        /// 未知步骤 -1
+        /// </summary>
+        Unknown = -1,
+        /// <summary>
         /// 显示流程简介流程页面 0
         /// </summary>
         Intro,
@@ -24,7 +28,11 @@ namespace QuadaVel.ProPlusUpdater.Model
         /// <summary>
         /// 升级结果页面 4
         /// </summary>
-        Summary
+        Summary,
+        /// <summary>
+        /// 升级完成 5
+        /// </summary>
+        Complete
     }
 
     /// <summary>
