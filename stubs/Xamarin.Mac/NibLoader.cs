@@ -53,7 +53,8 @@ namespace AppKit
                 return null;
             var customClass = (string)element.Attribute("customClass");
             var type = customClass == null ? ElementTypes[element.Name.LocalName] : RegisteredType(customClass);
-            var obj = type == typeof(NSObject) ? new NSObject()
+            // A plain object is made with init, a view or window with initWithCoder:.
+            var obj = element.Name.LocalName == "customObject" ? (NSObject)Activator.CreateInstance(type, true)
                 : (NSObject)Activator.CreateInstance(type, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, new object[] { new NSCoder(element) }, null);
             objects[id] = obj;
             var children = element.Elements("subviews").Elements()
