@@ -34,6 +34,9 @@ namespace QuadaVel.ProPlusUpdater
 		private void Init()
 		{
 			InteractionAPIs.BaseUriString = "http://" + UserDefaults.Instance.DefaultIpAddr;
+			// Socket.IO's long polling keeps HTTP connections to the device busy: Mono's default of two
+			// per host left it unable to see the device leave or come back.
+			System.Net.ServicePointManager.DefaultConnectionLimit = 10;
 		}
 	}
 }
