@@ -333,7 +333,6 @@ namespace AppKit
 
         public double DoubleValue
         {
-            get { return ((ProgressBar)Control).Value; }
             set { ((ProgressBar)Control).Value = (int)value; }
         }
 
@@ -396,7 +395,6 @@ namespace CoreAnimation
 
         public CGColor BackgroundColor
         {
-            get { return new CGColor(_control.BackColor); }
             set { _control.BackColor = value.Color; }
         }
     }

@@ -18,8 +18,7 @@ namespace Foundation
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method | AttributeTargets.Property)]
     public class ExportAttribute : Attribute
     {
-        public ExportAttribute(string selector) { Selector = selector; }
-        public string Selector { get; }
+        public ExportAttribute(string selector) { }
     }
 
     [AttributeUsage(AttributeTargets.Property)]

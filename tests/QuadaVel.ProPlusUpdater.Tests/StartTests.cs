@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Windows.Forms;
 using AppKit;
 using QuadaVel.ProPlusUpdater.Model;
 using Xunit;
@@ -54,6 +55,28 @@ namespace QuadaVel.ProPlusUpdater.Tests
                 Assert.Equal(1, StepsReached(w));
                 Assert.False(w.Enabled("placeHolderBackButton"));
                 Assert.True(w.Enabled("placeHolderNextButton"));
+            });
+        }
+
+        // Terminate ends the process; the steps fail if it is still running.
+        [Fact]
+        public void ClosingTheWindowEndsTheProgram()
+        {
+            Wizard.Run("en-us", w =>
+            {
+                w.OnMain(() => { Application.OpenForms[0].Close(); return 0; });
+                Assert.Fail("still running");
+            });
+        }
+
+        [Fact]
+        public void ExitEndsTheProgram()
+        {
+            Wizard.Run("en-us", w =>
+            {
+                AppDelegate.mainWindowController.ButtonVisibilityType = ButtonType.Exit;
+                w.Click("placeHolderExitButton");
+                Assert.Fail("still running");
             });
         }
 
