@@ -23,8 +23,21 @@ namespace QuadaVel.ProPlusUpdater.Tests
             w.Click("placeHolderNextButton");
         }
 
-        static void EnterCode(Wizard w, string code) =>
+        // On to the code subpage of the Registry page, and a code entered there.
+        static void EnterCode(Wizard w, string code)
+        {
+            ToRegistry(w);
+            w.Click("placeHolderNextButton");
+            w.Click("placeHolderNextButton");
             w.OnMain(() => ((NSTextField)w.Get("SubViewRegistry.placeHolderTextBoxRegCode")).StringValue = code);
+        }
+
+        static void AssertOnlyExitIsLeft(Wizard w)
+        {
+            Assert.False(w.Hidden("placeHolderExitButton"));
+            Assert.True(w.Hidden("placeHolderNextButton"));
+            Assert.False(w.Enabled("placeHolderBackButton"));
+        }
 
         [Fact]
         public void CheckShowsACurrentDeviceAndLeadsToRegistry()
@@ -55,9 +68,7 @@ namespace QuadaVel.ProPlusUpdater.Tests
                     w.Click("placeHolderNextButton");
                     WaitForTips(w, "SubViewCheck", "This device does not support the PRO+ upgrade.");
                     Assert.DoesNotContain(Mac, w.Text("SubViewCheck.placeHolderLabelTips"));
-                    Assert.False(w.Hidden("placeHolderExitButton"));
-                    Assert.True(w.Hidden("placeHolderNextButton"));
-                    Assert.False(w.Enabled("placeHolderBackButton"));
+                    AssertOnlyExitIsLeft(w);
                 }
             });
         }
@@ -75,9 +86,7 @@ namespace QuadaVel.ProPlusUpdater.Tests
                     w.Click("placeHolderNextButton");
                     Assert.Equal("Please upgrade the device firmware first, then run this wizard again.", w.Text("SubViewCheck.placeHolderLabelErrorTips"));
                     Assert.False(w.Hidden("SubViewCheck.View"));
-                    Assert.False(w.Hidden("placeHolderExitButton"));
-                    Assert.True(w.Hidden("placeHolderNextButton"));
-                    Assert.False(w.Enabled("placeHolderBackButton"));
+                    AssertOnlyExitIsLeft(w);
                 }
             });
         }
@@ -145,9 +154,6 @@ namespace QuadaVel.ProPlusUpdater.Tests
             {
                 using (new Device(ProPlus))
                 {
-                    ToRegistry(w);
-                    w.Click("placeHolderNextButton");
-                    w.Click("placeHolderNextButton");
                     EnterCode(w, "QV-1234-5678");
                     w.Click("placeHolderNextButton");
                     WaitForTips(w, "SubViewUpgrade", "Click Next to install PRO+ on this device.");
@@ -170,9 +176,6 @@ namespace QuadaVel.ProPlusUpdater.Tests
             {
                 using (new Device(ProPlus))
                 {
-                    ToRegistry(w);
-                    w.Click("placeHolderNextButton");
-                    w.Click("placeHolderNextButton");
                     EnterCode(w, "QV-1234-5678");
                 }
                 using (new Device("--ssid", "QuadaVel-PRO", "--version", "6.3.30.267", "--type", "pro", "--mac", "66:77:88:99:AA:BB"))
