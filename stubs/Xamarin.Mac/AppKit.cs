@@ -4,6 +4,7 @@ using System;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using System.Xml.Linq;
 using CoreAnimation;
@@ -35,10 +36,15 @@ namespace AppKit
             Application.Run();
         }
 
+        // Ends the process with C's exit(), as AppKit does: no managed shutdown, whose finalizers crash
+        // now and then while the UI still runs.
         public void Terminate(object sender)
         {
-            Environment.Exit(0);
+            exit(0);
         }
+
+        [DllImport("libc")]
+        static extern void exit(int status);
     }
 
     public class NSApplicationDelegate : NSObject

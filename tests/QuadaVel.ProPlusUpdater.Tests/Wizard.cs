@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Runtime.InteropServices;
 using System.Threading;
 using AppKit;
 using QuadaVel.ProPlusUpdater;
@@ -28,14 +29,18 @@ namespace QuadaVel.ProPlusUpdater.Tests
             try
             {
                 test.GetMethod(name[1]).Invoke(Activator.CreateInstance(test), null);
-                Environment.Exit(0);
+                exit(0);
             }
             catch (TargetInvocationException e)
             {
                 Console.WriteLine(e.InnerException);
-                Environment.Exit(1);
+                exit(1);
             }
         }
+
+        // As NSApplication.Terminate does (see stubs/Xamarin.Mac).
+        [DllImport("libc")]
+        static extern void exit(int status);
 
         public static void Run(string language, Action<Wizard> steps, [CallerMemberName] string test = null)
         {
