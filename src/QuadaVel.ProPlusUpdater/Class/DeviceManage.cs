@@ -314,8 +314,8 @@ namespace QuadaVel.ProPlusUpdater.Class
             List<int> numnew = new List<int>();
             for (int j = oldnum.Length > newnum.Length ? oldnum.Length : newnum.Length, i = 0; i < j; i++)
             {
-                numold.Add(i >= oldnum.Length ? 0 : int.Parse(oldnum[i]));
-                numnew.Add(i >= newnum.Length ? 0 : int.Parse(newnum[i]));
+                numold.Add(i >= oldnum.Length || !int.TryParse(oldnum[i], out int oldpart) ? 0 : oldpart);
+                numnew.Add(i >= newnum.Length || !int.TryParse(newnum[i], out int newpart) ? 0 : newpart);
             }
 
             for (int i = 0; i < numold.Count; i++)
