@@ -70,6 +70,7 @@ namespace QuadaVel.ProPlusUpdater.Class
                     Language = "zh-cn";
                 }
                 else if (NSLocale.PreferredLanguages[0].ToLower() == "de"
+                    || NSLocale.PreferredLanguages[0].ToLower() == "de-de"
                     || NSLocale.PreferredLanguages[0].ToLower() == "de-ch"
                     || NSLocale.PreferredLanguages[0].ToLower() == "de-at"
                     || NSLocale.PreferredLanguages[0].ToLower() == "de-lu"
@@ -77,7 +78,8 @@ namespace QuadaVel.ProPlusUpdater.Class
                 {
                     Language = "de";
                 }
-                else if (NSLocale.PreferredLanguages[0].ToLower() == "fr")
+                else if (NSLocale.PreferredLanguages[0].ToLower() == "fr"
+                    || NSLocale.PreferredLanguages[0].ToLower().StartsWith("fr-"))
                 {
                     Language = "fr";
                 }
