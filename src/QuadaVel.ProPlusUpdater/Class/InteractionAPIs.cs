@@ -164,7 +164,7 @@ namespace QuadaVel.ProPlusUpdater.Class
             client.PreAuthenticate = true;
             var request = new RestRequest("upgradepro", Method.POST);
             request.AddFile("files", filename);
-            request.AddParameter("digest", hashstr, ParameterType.RequestBody);
+            request.AddParameter("digest", hashstr, ParameterType.GetOrPost);
             request.Credentials = new System.Net.NetworkCredential("QuadaVel", InteractionAPIs.Password);
             var res = client.Execute(request);
             if (result != null)
