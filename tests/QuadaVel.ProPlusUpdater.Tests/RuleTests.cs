@@ -1,3 +1,4 @@
+using System;
 using QuadaVel.ProPlusUpdater.Class;
 using Xunit;
 
@@ -17,6 +18,7 @@ namespace QuadaVel.ProPlusUpdater.Tests
         [InlineData("6.3.30.1000", false)]
         [InlineData("6.3.30", true)]
         [InlineData("6.3.30.267.1", false)]
+        [InlineData("", true)]
         public void FirmwareOlderThanTheTargetVersionNeedsAnUpgrade(string version, bool older)
         {
             using (new Device("--version", version, "--type", "pro"))
@@ -24,6 +26,24 @@ namespace QuadaVel.ProPlusUpdater.Tests
                 DeviceManage.GetInfo();
                 Assert.Equal(version, DeviceManage.Version);
                 Assert.Equal(older, DeviceManage.CompareVersion());
+            }
+        }
+
+        // With no language set, the system's language chooses the texts, also with a region.
+        [Theory]
+        [InlineData("de_DE.UTF-8", "de")]
+        [InlineData("fr_CA.UTF-8", "fr")]
+        public void WithNoLanguageSetTheSystemLanguageChoosesIt(string lang, string language)
+        {
+            var old = Environment.GetEnvironmentVariable("LANG");
+            try
+            {
+                Environment.SetEnvironmentVariable("LANG", lang);
+                Assert.Equal(language, ((UserDefaults)Activator.CreateInstance(typeof(UserDefaults), true)).Language);
+            }
+            finally
+            {
+                Environment.SetEnvironmentVariable("LANG", old);
             }
         }
 
