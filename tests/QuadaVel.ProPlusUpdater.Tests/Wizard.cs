@@ -21,7 +21,7 @@ namespace QuadaVel.ProPlusUpdater.Tests
     {
         const string ChildVariable = "QUADAVEL_WIZARD_TEST";
 
-        // The wizard's UI thread keeps the process alive: it ends through Environment.Exit.
+        // The wizard's UI thread keeps the process alive: it ends through exit().
         public static void Main(string[] args)
         {
             var name = args[0].Split('/');
