@@ -359,13 +359,12 @@ namespace QuadaVel.ProPlusUpdater.Class
             UpgradeFirmware("upgradepro", _fwFile, _fwHash);
         }
 
-        static void UpgradeFirmware(string UpgardeCmd, string UpgradeFile, string hash)
+        static void UpgradeFirmware(string UpgradeCmd, string UpgradeFile, string hash)
         {
-            string filename = UpgradeFile;
             string url = InteractionAPIs.BaseUriString == null ? InteractionAPIs.DefaultUriString : InteractionAPIs.BaseUriString;
             Console.WriteLine("UpgradeFirmware xxx {0}", url);
             _upgradeClient.Credentials = new NetworkCredential("QuadaVel", InteractionAPIs.Password);
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+            FileStream fs = new FileStream(UpgradeFile, FileMode.Open, FileAccess.Read);
             byte[] data = new byte[fs.Length];
             fs.Read(data, 0, Convert.ToInt32(fs.Length));
             fs.Close();
@@ -383,9 +382,7 @@ namespace QuadaVel.ProPlusUpdater.Class
             postData.AddRange(System.Text.Encoding.UTF8.GetBytes("------WebKitFormBoundary7MA4YWxkTrZu0gW--\r\n"));
 
             _upgradeClient.Headers.Add("Content-Type", "multipart/form-data; boundary=----WebKitFormBoundary7MA4YWxkTrZu0gW");
-            var tempData = new byte[postData.Count];
-            postData.CopyTo(tempData);
-            _upgradeClient.UploadDataAsync(new Uri(url + "/" + UpgardeCmd), "POST", tempData);
+            _upgradeClient.UploadDataAsync(new Uri(url + "/" + UpgradeCmd), "POST", postData.ToArray());
         }
 
         static WebClient _vhUpgradeClient = null;
@@ -450,14 +447,13 @@ namespace QuadaVel.ProPlusUpdater.Class
             DeviceManage.UpgradeVHServer("vh/install", _vhFile);
         }
 
-        static void UpgradeVHServer(string UpgardeCmd, string UpgradeFile)
+        static void UpgradeVHServer(string UpgradeCmd, string UpgradeFile)
         {
             // Post 的url
-            string filename = UpgradeFile;
             string url = InteractionAPIs.BaseUriString == null ? InteractionAPIs.DefaultUriString : InteractionAPIs.BaseUriString;
             Console.WriteLine("UpgradeFirmware xxx {0}", url);
             _vhUpgradeClient.Credentials = new NetworkCredential("QuadaVel", InteractionAPIs.Password);
-            FileStream fs = new FileStream(filename, FileMode.Open, FileAccess.Read);
+            FileStream fs = new FileStream(UpgradeFile, FileMode.Open, FileAccess.Read);
             byte[] data = new byte[fs.Length];
             fs.Read(data, 0, Convert.ToInt32(fs.Length));
             fs.Close();
@@ -471,9 +467,7 @@ namespace QuadaVel.ProPlusUpdater.Class
             postData.AddRange(System.Text.Encoding.UTF8.GetBytes("------WebKitFormBoundary7MA4YWxkTrZu0gW--\r\n"));
 
             _vhUpgradeClient.Headers.Add("Content-Type", "multipart/form-data; boundary=----WebKitFormBoundary7MA4YWxkTrZu0gW");
-            var tempData = new byte[postData.Count];
-            postData.CopyTo(tempData);
-            _vhUpgradeClient.UploadDataAsync(new Uri(url + "/" + UpgardeCmd), "POST", tempData);
+            _vhUpgradeClient.UploadDataAsync(new Uri(url + "/" + UpgradeCmd), "POST", postData.ToArray());
         }
     }
 }
