@@ -364,7 +364,7 @@ namespace QuadaVel.ProPlusUpdater
                 {
                     var registryCode = SubViewRegistry.RegistryCode;
 
-                    // (MANUAL) if registration code is empty, no further step!
+                    // if registration code is empty, no further step!
                     if (String.IsNullOrEmpty(registryCode))
                     {
                         SubViewRegistry.ErrorTips = LanguageManage.Instance.GetDefines("Content_RegistryCode_NotEmpty");
@@ -373,7 +373,7 @@ namespace QuadaVel.ProPlusUpdater
                     
                     UpgradeStep++;
                 }
-                // (MANUAL) Skip this step if user don't need FW upgrade
+                // Skip this step if user don't need FW upgrade
                 else if (UpgradeStep == UpgradeStep.Upgrade && !SubViewUpgrade.UpgradeViewHidden)
                 {
                     SubViewUpgrade.Upgrade_Execute();
@@ -477,7 +477,7 @@ namespace QuadaVel.ProPlusUpdater
                         viewLabelIntro.TextColor = NSColor.LabelColor;
                         viewIconCheck.FillColor = NSColor.SystemBlueColor;
                         viewLabelCheck.TextColor = NSColor.LabelColor;
-                        viewIconRegistry.FillColor = NSColor.SystemBlueColor;;
+                        viewIconRegistry.FillColor = NSColor.SystemBlueColor;
                         viewLabelRegistry.TextColor = NSColor.LabelColor;
                         viewIconUpgrade.FillColor = NSColor.SystemBlueColor;
                         viewLabelUpgrade.TextColor = NSColor.LabelColor;
@@ -489,7 +489,7 @@ namespace QuadaVel.ProPlusUpdater
                         viewLabelIntro.TextColor = NSColor.LabelColor;
                         viewIconCheck.FillColor = NSColor.SystemBlueColor;
                         viewLabelCheck.TextColor = NSColor.LabelColor;
-                        viewIconRegistry.FillColor = NSColor.SystemBlueColor;;
+                        viewIconRegistry.FillColor = NSColor.SystemBlueColor;
                         viewLabelRegistry.TextColor = NSColor.LabelColor;
                         viewIconUpgrade.FillColor = NSColor.SystemBlueColor;
                         viewLabelUpgrade.TextColor = NSColor.LabelColor;

@@ -158,8 +158,8 @@ namespace QuadaVel.ProPlusUpdater
                         {
                             Console.WriteLine("{0} socket {1} {2}", DateTime.Now, Socket.EVENT_CONNECT, DeviceManage.SocketClient);
 
-                            int wai = 20;
-                            while (DeviceManage.Ssid == "" && wai-- > 0)
+                            int tries = 20;
+                            while (DeviceManage.Ssid == "" && tries-- > 0)
                             {//获取当前设备的IP地址等信息
                                 DeviceManage.GetSSID();
                                 DeviceManage.GetInfo();

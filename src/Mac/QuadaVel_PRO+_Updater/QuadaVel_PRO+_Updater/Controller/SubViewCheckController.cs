@@ -12,7 +12,7 @@ namespace QuadaVel.ProPlusUpdater
     {
         private int _progressValue;
 
-        private static bool objlocker;
+        private static bool _searching;
 
         private string _tips = "";
 
@@ -134,18 +134,18 @@ namespace QuadaVel.ProPlusUpdater
             UpgradeViewHidden = true;
             AppDelegate.mainWindowController.BackStepEnabled = true;
             AppDelegate.mainWindowController.NextStepEnabled = AppDelegate.mainWindowController.CheckPageSuccess;
-            if (objlocker) return;
+            if (_searching) return;
             Task.Factory.StartNew(() =>
             {
                 while (DeviceManage.Ssid == "")
                 {
-                    objlocker = true;
+                    _searching = true;
                     DeviceManage.GetSSID();
                     DeviceManage.GetInfo();
                     DeviceManage.GetMac();
                     Thread.Sleep(500);
                 }
-                objlocker = false;
+                _searching = false;
                 DeviceManage.SocketClient.On(Quobject.SocketIoClientDotNet.Client.Socket.EVENT_CONNECT, () =>
                 {
                     Task.Factory.StartNew(() =>
